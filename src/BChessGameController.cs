@@ -190,9 +190,8 @@ public class BChessGameController : MonoBehaviour {
 
             Vector3 os = t.transform.localScale;
             // The y scale is collapsed to 0 and then tweened back over one second, so the marker
-            // grows in. The zero goes into the middle component and the old y into z, while the
-            // tween goes back to the original x, y, z.
-            t.transform.localScale = new Vector3(os.x, 0 ,os.y);
+            // grows in; x and z keep their values.
+            t.transform.localScale = new Vector3(os.x, 0 ,os.z);
             t.transform.DOScale(new Vector3(os.x, os.y, os.z), 1);
 
             Transform eff = Instantiate(hintPositionObjectEffectPrefab, t.Position, Quaternion.identity) as Transform;

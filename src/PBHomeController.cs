@@ -75,6 +75,10 @@ public class PBHomeController : MonoBehaviour
         {
             PersistentSingleton<RONativeBridge>.Instance.Login();
         }
+        if (BLogicController.Instance.goBackToMenu)
+        {
+            StartButtonTapped();
+        }
     }
 
     public void checkIfPurchased()

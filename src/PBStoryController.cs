@@ -63,7 +63,7 @@ public class PBStoryController : MonoBehaviour {
 						loadingTextUp = false;
 					}
 				}else{
-					loadingText.text = loadingText.text.Remove(0);
+					loadingText.text = loadingText.text.Remove(loadingText.text.Length - 1);
 					if(loadingText.text.Length <= 0){
 						loadingTextUp = true;
 					}

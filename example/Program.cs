@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+// The host: registers the scenes, loads the menu (unless the input starts with a load) and plays stdin.
+public static class Program {
+	public static int Main() {
+		string data = Environment.GetEnvironmentVariable("EXAMPLE_DATA");
+		if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = data;
+		UnityEngine.Random.seed = 1;
+		Scenes.RegisterAll();
+		Player p = new Player();
+		bool started = false;
+		for (string line; (line = Console.ReadLine()) != null; ) {
+			string l = line.Trim();
+			if (!started && l.Length > 0 && !l.StartsWith("#")) {
+				started = true;
+				if (!l.StartsWith("load ")) p.Run("load menu");
+			}
+			p.Run(line);
+		}
+		if (!started) p.Run("load menu");
+		if (p.Failed) Console.Error.WriteLine(Player.Exceptions + " exception(s) in the game's code");
+		return p.Failed ? 1 : 0;
+	}
+}
