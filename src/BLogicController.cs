@@ -68,13 +68,7 @@ public class BLogicController : PersistentSingleton<BLogicController> {
 		return PlatformServices.IsRewardedVideoReady();
 	}
 
-	// The watch count starts again each day.
 	public int GetRemainWatchVideoTimes(){
-		int today = (int)(System.DateTime.Now.Date - new System.DateTime(2000, 1, 1)).TotalDays;
-		if(PlayerPrefs.GetInt("watchDay", 0) != today){
-			PlayerPrefs.SetInt("watchDay", today);
-			PlayerPrefs.SetInt("todayWatchTimes", 0);
-		}
 		return dailyWatchVideoTimes - PlayerPrefs.GetInt("todayWatchTimes", 0);
 	}
 

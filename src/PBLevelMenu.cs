@@ -64,7 +64,7 @@ public class PBLevelMenu : MonoBehaviour {
 	public void LevelButtonTapped(int indexOnPage){
 		int level = currentPageIndex * levelsPerPage + indexOnPage;
 		BLogicController logic = BLogicController.Instance;
-		if(ROPopoutController.isShowingPopout || level >= BLogicController.totalLevelNum || level > logic.CurrentLatestLevel()){
+		if(level >= BLogicController.totalLevelNum || level > logic.CurrentLatestLevel()){
 			return;
 		}
 		if(level >= logic.GetStartPayLevel() && PlayerPrefs.GetInt("chapterUnlocked", 0) == 0){
@@ -73,7 +73,6 @@ public class PBLevelMenu : MonoBehaviour {
 		}
 		logic.SetCurrentLevel(level);
 		logic.loadLevelFromLevelIndex = true;
-		logic.isReplaying = false;
 		Application.LoadLevel("chessboard");
 	}
 }
