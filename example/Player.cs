@@ -136,6 +136,7 @@ public class Player {
 		if (au && au.isPlaying) sb.Append(" playing " + au.clip.name + string.Format(Inv, " volume {0:0.##}", au.volume));
 		Camera cam = Camera.main;
 		if (cam && !g.GetComponentInParent<Canvas>()) sb.Append(" screen " + V(cam.WorldToScreenPoint(tr.position)));
+		if (Time.timeScale != 1) sb.Append(string.Format(Inv, " (time scale {0:0.##})", Time.timeScale));
 		Console.WriteLine(sb);
 		foreach (Component c in g.GetComponentsInChildren<Component>(true)) {
 			string s = c is Text x ? x.text : c is TMP_Text m ? m.text : null;

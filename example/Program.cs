@@ -6,7 +6,7 @@ public static class Program {
 	public static int Main() {
 		string data = Environment.GetEnvironmentVariable("EXAMPLE_DATA");
 		if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = data;
-		UnityEngine.Random.seed = 1;
+		UnityEngine.Random.seed = 1; // a fixed seed, so a run repeats
 		Scenes.RegisterAll();
 		Player p = new Player();
 		bool started = false;
@@ -19,7 +19,7 @@ public static class Program {
 			p.Run(line);
 		}
 		if (!started) p.Run("load menu");
-		if (p.Failed) Console.Error.WriteLine(Player.Exceptions + " exception(s) in the game's code");
+		if (p.Failed) Console.Error.WriteLine(Player.Exceptions + " exception(s)");
 		return p.Failed ? 1 : 0;
 	}
 }

@@ -157,7 +157,7 @@ public static class Scenes {
 		for (int i = 0; i < 8; i++) {
 			float a = i * Mathf.PI / 4;
 			GameObject b = G("Box" + i, pr);
-			b.transform.localPosition = new Vector3(12 * MathF.Cos(a), 0, 12 * MathF.Sin(a));
+			b.transform.localPosition = new Vector3(13 * MathF.Cos(a), 0, 13 * MathF.Sin(a));
 			b.AddComponent<PBTapObject>();
 			b.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
 			b.AddComponent<MeshRenderer>();
@@ -287,7 +287,6 @@ public static class Scenes {
 		g.hintPosDotRelatedCells = new List<BBoardCell>();
 		g.outsidePlanes = new List<Renderer>();
 		g.poles = new List<Transform>();
-		g.levelInfo = null;
 
 		// The camera rig and the game camera, in the side view MoveCamToSideView returns to.
 		GameObject rig = G("CameraRig");
