@@ -263,7 +263,8 @@ public class BUIController : MonoBehaviour {
     }
 
     public void ShowSuccessUI () {
-        if (BLogicController.Instance.CurrentLatestLevel () <= BLogicController.Instance.CurrentLevel ()) {
+        // GameSuccess has already raised "lastLevel" to this level + 1 when this level was the latest.
+        if (BLogicController.Instance.CurrentLatestLevel () <= BLogicController.Instance.CurrentLevel () + 1) {
             if (BLogicController.Instance.CurrentLevel () == BLogicController.totalLevelNum - 1) {
                 BLogicController.Instance.SetCurrentLatestLevel (BLogicController.Instance.CurrentLevel ());
             } else {
