@@ -283,10 +283,6 @@ public static class Scenes {
 		g.bottomBoardPrefabs = p.bottoms;
 		g.stylePresets = p.styles;
 		g.chessboardLevels = p.levels;
-		g.blocks = new List<BBlockObject>();
-		g.hintPosDotRelatedCells = new List<BBoardCell>();
-		g.outsidePlanes = new List<Renderer>();
-		g.poles = new List<Transform>();
 
 		// The camera rig and the game camera, in the side view MoveCamToSideView returns to.
 		GameObject rig = G("CameraRig");

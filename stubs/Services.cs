@@ -118,7 +118,7 @@ namespace UnityEngine
     {
         static uint s0, s1, s2, s3;
         static Random() { seed = Environment.TickCount; }
-        // Same xorshift128 as the engine's: reseeding gives the same sequence again.
+        // A xorshift128 generator: reseeding gives the same sequence again.
         public static int seed
         {
             get => (int)s0;
