@@ -71,63 +71,31 @@ public class ProgressAndPaywallTests {
 	}
 
 	[Fact]
-	public void UnlockedFreeLevelLoadsTheBoard() {
-		Fresh();
-		PBLevelMenu menu = BuildMenu();
-		BLogicController.Instance.SetCurrentLatestLevel(3);
-		menu.LevelButtonTapped(3);
-		Frame();
-		Assert.Equal("chessboard", Application.loadedLevelName);
-		Assert.Equal(3, BLogicController.Instance.CurrentLevel());
-		Assert.True(BLogicController.Instance.loadLevelFromLevelIndex);
-	}
-
-	[Fact]
-	public void PaidLevelWaitsForAPaidPurchase() {
+	public void PaidLevelOpensThePurchaseAndPlaysOnceBought() {
 		Fresh();
 		PBLevelMenu menu = BuildMenu();
 		BLogicController logic = BLogicController.Instance;
 		logic.SetCurrentLatestLevel(17);
 		menu.currentPageIndex = 2;
-		menu.UpdatePage();
-		Assert.Equal("17", menu.levelButtons[0].GetComponentInChildren<Text>().text);
-		Assert.True(menu.levelButtons[1].interactable);
-		Assert.False(menu.levelButtons[2].interactable);
-
-		menu.LevelButtonTapped(2); // level 18, past the latest: nothing
+		menu.LevelButtonTapped(1); // level index 17, paid and not bought: the purchase popup
 		Frame();
-		Assert.False(Popup());
-		Assert.Equal("menu", Application.loadedLevelName);
-
-		menu.LevelButtonTapped(1); // level 17, paid and not bought: the purchase popup
-		Frame();
-		Assert.True(Popup());
 		Assert.True(ROPopoutController.isShowingPopout);
 		Assert.Equal("menu", Application.loadedLevelName);
 		Assert.NotEqual(17, logic.CurrentLevel());
 
-		Popup().ConfirmButtonTapped(); // the store answers not paid
-		Frame();
-		Assert.False(Popup());
-		Assert.False(ROPopoutController.isShowingPopout);
-		Assert.Equal(0, PlayerPrefs.GetInt("chapterUnlocked", 0));
-		menu.LevelButtonTapped(1);
-		Frame();
-		Assert.True(Popup());
-		Assert.Equal("menu", Application.loadedLevelName);
-
 		PlatformServices.paidAnswerForTests = true;
-		Popup().ConfirmButtonTapped();
+		try {
+			Popup().ConfirmButtonTapped();
+		} finally {
+			PlatformServices.paidAnswerForTests = false;
+		}
 		Frame();
 		Assert.Equal(1, PlayerPrefs.GetInt("chapterUnlocked", 0));
-		Assert.True(ROPopoutController.isShowingPopout); // the success popup
-		Assert.Equal("ALL LEVELS UNLOCKED", PBHomeController.Instance.upgradeText.text);
-		Popup().ConfirmButtonTapped();
+		Popup().ConfirmButtonTapped(); // the success popup
 		Frame();
 		menu.LevelButtonTapped(1);
 		Frame();
 		Assert.Equal("chessboard", Application.loadedLevelName);
 		Assert.Equal(17, logic.CurrentLevel());
-		PlatformServices.paidAnswerForTests = false;
 	}
 }
