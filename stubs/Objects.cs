@@ -103,10 +103,16 @@ public class Object
     }
     static void CopyFields(object src, object dst, Type t, Dictionary<Object, Object> map, int depth)
     {
-        for (; t != null && t != typeof(object); t = t.BaseType)
+        foreach (var f in SerialisedFields(t, typeof(object)))
+            f.SetValue(dst, Copy(f.GetValue(src), map, depth));
+    }
+    // The fields the serialiser keeps: public or [SerializeField], not [NonSerialized] or readonly, of a serialisable type.
+    static IEnumerable<FieldInfo> SerialisedFields(Type t, Type stop)
+    {
+        for (; t != null && t != stop; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Ser(f.FieldType))
-                    f.SetValue(dst, Copy(f.GetValue(src), map, depth));
+                    yield return f;
     }
     static bool Ser(Type t)
     {
@@ -120,10 +126,9 @@ public class Object
     // The serialiser gives every serialised list or array field an empty one, never null.
     internal static void EmptyLists(object c)
     {
-        for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.FieldType.IsArray || f.FieldType.IsGenericType) && Ser(f.FieldType) && f.GetValue(c) == null)
-                    f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+        foreach (var f in SerialisedFields(c.GetType(), typeof(MonoBehaviour)))
+            if ((f.FieldType.IsArray || f.FieldType.IsGenericType) && f.GetValue(c) == null)
+                f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
     }
     static object Copy(object v, Dictionary<Object, Object> map, int depth)
     {
