@@ -220,7 +220,7 @@ public static class Scenes {
 		PBHomeController h = hg.AddComponent<PBHomeController>();
 		h.homeGroup = hg.AddComponent<CanvasGroup>();
 		h.circleImage = C<Image>("Circle", ht);
-		h.titleText = Tx("Title", ht, "PUSH");
+		h.titleText = Tx("Title", ht, "PUZZLE BLOCKS");
 		h.titleSubText = Tx("SubTitle", ht, "PUZZLE BLOCKS");
 		h.settingsButton = Bt("Settings", ht).image;
 		h.startButton = Bt("Start", ht);

@@ -180,7 +180,7 @@ public class BBoard {
     }
 
     void Restore(int[] r) {
-        for (int i = 0; i < items.Count && i * 2 + 1 < r.Length; i++) {
+        for (int i = 0; i < items.Count; i++) {
             BBoardItem it = items[i];
             it.location = new BBoardCell(r[i * 2], r[i * 2 + 1]);
             Post("ItemPositionMoveTo", new Hashtable { { "itemID", it.itemID }, { "x", it.location.x }, { "y", it.location.y }, { "info", "instant" } });

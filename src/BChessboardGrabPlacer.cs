@@ -8,9 +8,6 @@ public class BChessboardGrabPlacer : MonoBehaviour {
     public Transform grabBoxesParent;
     public Transform grabBoxPrefab;
     public Transform arrowShooter;
-    public bool isPushing;
-    public int touchX;
-    public int touchY;
     List<Renderer> boxRenderers = new List<Renderer>();
     bool meshEnable = true;
 
@@ -57,32 +54,23 @@ public class BChessboardGrabPlacer : MonoBehaviour {
 
     // The arrow follows the boxes' centre (it keeps its local offset under grabBoxesParent).
     public void SetupArrowShooters() {
-        if (arrowShooter) {
-            arrowShooter.SetParent(grabBoxesParent, false);
-        }
+        arrowShooter.SetParent(grabBoxesParent, false);
     }
 
     public void SetArrowShootersActive(bool active) {
-        if (arrowShooter) {
-            arrowShooter.gameObject.SetActive(active);
-        }
+        arrowShooter.gameObject.SetActive(active);
     }
 
     // The arrow model points along +z at rest.
     public void SetArrowShootersFacing(BBoard.BoardDirection dir) {
         float[] angles = { 180, 0, -90, 90 };
-        if (arrowShooter) {
-            arrowShooter.rotation = Quaternion.Euler(0, angles[(int)dir], 0);
-        }
+        arrowShooter.rotation = Quaternion.Euler(0, angles[(int)dir], 0);
     }
 
     public void SetToPushing() {
-        isPushing = true;
         SetArrowShootersActive(false);
     }
 
     public void TouchBoardPositionChanged(int x, int y) {
-        touchX = x;
-        touchY = y;
     }
 }

@@ -9,7 +9,6 @@ public class PBCameraEffectController : MonoBehaviour {
 	public List<Behaviour> styleEffects = new List<Behaviour>();
 	public Behaviour chromaticEffect;
 	public int currentStyle;
-	int chromaticRuns;
 
 	void Awake(){
 		Instance = this;
@@ -39,12 +38,8 @@ public class PBCameraEffectController : MonoBehaviour {
 	}
 
 	IEnumerator IEChromaticEffect(float seconds){
-		chromaticRuns++;
 		chromaticEffect.enabled = true;
 		yield return new WaitForSeconds(seconds);
-		chromaticRuns--;
-		if(chromaticRuns == 0){
-			chromaticEffect.enabled = false;
-		}
+		chromaticEffect.enabled = false;
 	}
 }

@@ -19,7 +19,6 @@ public class PBLevelMenu : MonoBehaviour {
 		for(int i = 0; i < levelButtons.Count; i++){
 			int level = currentPageIndex * levelsPerPage + i;
 			Button b = levelButtons[i];
-			b.gameObject.SetActive(level < BLogicController.totalLevelNum);
 			Text t = b.GetComponentInChildren<Text>(true);
 			if(t){
 				t.text = (level + 1) + "";
@@ -64,7 +63,7 @@ public class PBLevelMenu : MonoBehaviour {
 	public void LevelButtonTapped(int indexOnPage){
 		int level = currentPageIndex * levelsPerPage + indexOnPage;
 		BLogicController logic = BLogicController.Instance;
-		if(level >= BLogicController.totalLevelNum || level > logic.CurrentLatestLevel()){
+		if(level > logic.CurrentLatestLevel()){
 			return;
 		}
 		if(level >= logic.GetStartPayLevel() && PlayerPrefs.GetInt("chapterUnlocked", 0) == 0){

@@ -22,10 +22,6 @@ public class ROAudioData : MonoBehaviour {
 	public List<AudioClip> musics = new List<AudioClip>();
 
 	void Awake(){
-		if(Instance && Instance != this){
-			Destroy(gameObject);
-			return;
-		}
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 		if(!effectSource){

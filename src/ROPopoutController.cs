@@ -15,7 +15,6 @@ public class ROPopoutController : MonoBehaviour {
 	public Button cancelButton;
 
 	Action<ROPopoutController, PopoutWindowAlertActionType> callback;
-	bool closed;
 
 	public static ROPopoutController CreatePopoutAlert(string title, string content, PopoutWindowAlertType type, Action<ROPopoutController, PopoutWindowAlertActionType> callback, string path){
 		return Create(title, content, type, callback, path);
@@ -66,10 +65,6 @@ public class ROPopoutController : MonoBehaviour {
 
 	// Closes before answering, so a popup the callback opens stays marked as showing.
 	void Close(PopoutWindowAlertActionType action){
-		if(closed){
-			return;
-		}
-		closed = true;
 		isShowingPopout = false;
 		Destroy(gameObject);
 		if(callback != null){

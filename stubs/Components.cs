@@ -1,7 +1,6 @@
 // Stand-in for the engine's built-in components and assets (not the real engine): camera, physics
 // raycasts against box colliders, renderers, materials, textures, audio, animation, particles.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -48,8 +47,7 @@ public struct LayerMask
 
 public struct RaycastHit
 {
-    public Vector3 point; public float distance; public Collider collider;
-    public Transform transform => collider == null ? null : collider.transform;
+    public Vector3 point; public Collider collider;
 }
 
 public static class Physics
@@ -64,7 +62,7 @@ public static class Physics
             if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
             foreach (var c in g.comps)
                 if (c is BoxCollider b && b.enabled && b.Hit(ray, out float d) && d <= best)
-                { best = d; any = true; hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = b }; }
+                { best = d; any = true; hitInfo = new RaycastHit { point = ray.GetPoint(d), collider = b }; }
         }
         return any;
     }
@@ -73,7 +71,6 @@ public static class Physics
 public class Collider : Component
 {
     public bool enabled = true;
-    public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     // World axis-aligned box around a local box.
     internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
     {
@@ -87,7 +84,6 @@ public class Collider : Component
 public class BoxCollider : Collider
 {
     public Vector3 center, size = Vector3.one;
-    public override Bounds bounds => WorldBox(transform, center, size);
     // The ray in the box's local space (affine, so the ray parameter stays the world distance).
     internal bool Hit(Ray r, out float dist)
     {
@@ -110,8 +106,8 @@ public class BoxCollider : Collider
 public class Collider2D : Behaviour { public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero); }
 public class BoxCollider2D : Collider2D
 {
-    public Vector2 size = Vector2.one, offset;
-    public override Bounds bounds => Collider.WorldBox(transform, offset, new Vector3(size.x, size.y, 0));
+    public Vector2 size = Vector2.one;
+    public override Bounds bounds => Collider.WorldBox(transform, Vector3.zero, new Vector3(size.x, size.y, 0));
 }
 
 public class Renderer : Component
@@ -124,7 +120,6 @@ public class Renderer : Component
     public Material material
     {
         get { if (!owned) { m_Material = m_Material == null ? new Material("Default-Material") : new Material(m_Material); owned = true; } return m_Material; }
-        set { m_Material = value; owned = false; }
     }
     public Bounds bounds => Collider.WorldBox(transform, localBounds.center, localBounds.size);
 }
@@ -188,7 +183,6 @@ public class AudioSource : Behaviour
     public AudioClip clip; public float volume = 1; public bool loop;
     public bool isPlaying { get; private set; }
     public void Play() => isPlaying = clip != null;
-    public void Stop() => isPlaying = false;
     public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
     public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1) { }
 }
@@ -197,15 +191,11 @@ public class AudioListener : Behaviour { public static float volume { get; set; 
 public class Animation : Behaviour
 {
     public string playing;
-    public bool isPlaying => playing != null;
     public bool Play(string animation) { playing = animation; return true; }
-    public bool IsPlaying(string name) => playing == name;
-    public void Stop() => playing = null;
 }
 public class Animator : Behaviour
 {
-    public readonly List<string> triggers = new List<string>();
-    public void SetTrigger(string name) => triggers.Add(name);
+    public void SetTrigger(string name) { }
 }
 public class ParticleSystem : Component { public float emissionRate = 10; }
 
@@ -217,4 +207,4 @@ public static class QualitySettings
 }
 
 public class Canvas : Behaviour { }
-public class CanvasGroup : Behaviour { public float alpha = 1; public bool interactable = true, blocksRaycasts = true; }
+public class CanvasGroup : Behaviour { public float alpha = 1; public bool interactable = true; }

@@ -10,7 +10,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InBack, OutBack }
+    public enum Ease { Unset, OutSine, OutQuad, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
     public enum UpdateType { Normal, Late, Fixed }
 
@@ -75,12 +75,7 @@ namespace DG.Tweening
             float s = overshoot;
             switch (ease)
             {
-                case Ease.Linear: return p;
-                case Ease.InSine: return 1 - (float)Math.Cos(p * Math.PI / 2);
                 case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
-                case Ease.InOutSine: return (float)(-0.5 * (Math.Cos(Math.PI * p) - 1));
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2 * p * p : -1 + (4 - 2 * p) * p;
                 case Ease.InBack: return p * p * ((s + 1) * p - s);
                 case Ease.OutBack: p -= 1; return p * p * ((s + 1) * p + s) + 1;
                 default: return p * (2 - p);
@@ -256,10 +251,6 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return V3(target, () => target.localScale, v => target.localScale = v, endValue, duration);
-        }
-        public static Tweener DOScale(this Transform target, float endValue, float duration)
-        {
-            return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
         }
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {

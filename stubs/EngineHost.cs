@@ -30,7 +30,7 @@ public static class EngineHost
     {
         foreach (var g in objects.ToArray())
             if (!g.destroyed && g.transform.parentT == null && !g.asset && !g.keep) Object.DestroyNow(g, true);
-        Application.loadedLevelName = scenes[index].name; Application.loadedLevel = index;
+        Application.loadedLevelName = scenes[index].name;
         building = true;
         try { scenes[index].build(); }
         finally { building = false; }
@@ -56,7 +56,7 @@ public static class EngineHost
     public static void Frame(float dt)
     {
         Time.frameCount++;
-        Time.unscaledDeltaTime = dt; Time.deltaTime = dt * Time.timeScale;
+        Time.deltaTime = dt * Time.timeScale;
         Time.now += Time.deltaTime; Time.realNow += dt;
         foreach (var mb in behaviours.ToArray())
             if (mb.awoken && !mb.started && mb.isActiveAndEnabled)
@@ -95,9 +95,9 @@ public static class EngineHost
         Resources.assets.Clear();
         DG.Tweening.DOTween.KillAll();
         NotificationCenter.Reset();
-        Time.now = Time.realNow = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = Time.unscaledDeltaTime = 0;
+        Time.now = Time.realNow = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = 0;
         Input.Clear(); Social.Reset();
-        Application.loadedLevelName = ""; Application.loadedLevel = -1;
+        Application.loadedLevelName = "";
     }
 
     // Messages: Awake/OnEnable (deferred while a scene builder runs), called by reflection.

@@ -25,17 +25,15 @@ public class NotificationCenter
         List<Component> list;
         if (!observers.TryGetValue(name, out list)) return;
         list.RemoveAll(o => !o);
-        Notification n = new Notification(sender, name, data);
+        Notification n = new Notification(data);
         foreach (Component o in list.ToArray())
             if (o) o.gameObject.SendMessage(name, n);
     }
 
     public class Notification
     {
-        public Component sender;
-        public string name;
         public Hashtable data;
-        public Notification(Component sender, string name, Hashtable data) { this.sender = sender; this.name = name; this.data = data; }
+        public Notification(Hashtable data) { this.data = data; }
     }
 }
 
@@ -78,7 +76,7 @@ public class PersistentSingleton<T> : MonoBehaviour where T : Component
 public static class PlatformServices
 {
     public static bool paidAnswerForTests;
-    public static void SignIn(Action<bool> done) { if (done != null) done(true); }
-    public static void Purchase(string sku, Action<bool> done) { if (done != null) done(paidAnswerForTests); }
+    public static void SignIn(Action<bool> done) { done(true); }
+    public static void Purchase(string sku, Action<bool> done) { done(paidAnswerForTests); }
     public static bool IsRewardedVideoReady() { return false; }
 }

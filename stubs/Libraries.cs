@@ -17,7 +17,7 @@ namespace Lean.Localization
 {
     public class LeanLocalization : MonoBehaviour
     {
-        public static string CurrentLanguage { get; set; } = "English";
+        public static string CurrentLanguage { get; } = "English";
         static string loadedLanguage;
         static Dictionary<string, string> phrases;
 
@@ -51,11 +51,10 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 {
     public class ProCamera2D : MonoBehaviour { }
 
-    // No camera motion here: a shake only records which preset was asked for.
+    // No camera motion here: a shake does nothing.
     public class ProCamera2DShake : MonoBehaviour
     {
-        public string lastPreset;
-        public void ShakeUsingPreset(string presetName) { lastPreset = presetName; }
+        public void ShakeUsingPreset(string presetName) { }
     }
 }
 

@@ -27,10 +27,8 @@ public class Object
     public static bool operator !=(Object a, Object b) => !(a == b);
     public override bool Equals(object o) => ReferenceEquals(this, o);
     public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-    public override string ToString() => name + " (" + GetType().Name + ")";
 
     public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, null);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, (position, rotation));
     public static void Destroy(Object obj, float t = 0) { if (obj) EngineHost.destroyQueue.Add((obj, Time.now + t)); }
     public static void DontDestroyOnLoad(Object target)
@@ -158,7 +156,6 @@ public sealed class GameObject : Object
     public Transform transform { get; }
     public int layer;
     public string tag = "Untagged";
-    public GameObject() : this("New Game Object", false) { }
     public GameObject(string name) : this(name, false) { }
     public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
     {
@@ -204,8 +201,6 @@ public sealed class GameObject : Object
     }
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
-    public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-    public T[] GetComponents<T>() { var r = new List<T>(); foreach (var c in comps) if (c is T t) r.Add(t); return r.ToArray(); }
     public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
     {
@@ -257,15 +252,11 @@ public class Component : Object
     internal GameObject go;
     public GameObject gameObject => go;
     public Transform transform => go.transform;
-    public override string name { get => go.name; set => go.name = value; }
-    public string tag { get => go.tag; set => go.tag = value; }
+    public override string name => go.name;
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type type) => go.GetComponent(type);
-    public T[] GetComponents<T>() => go.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-    public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
 }
 
 public class Behaviour : Component
@@ -290,8 +281,6 @@ public class MonoBehaviour : Behaviour
     internal bool awoken, live, started;
     public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCo(this, routine);
     public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineHost.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
-    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-    public void StopAllCoroutines() => EngineHost.StopAll(this);
     public static void print(object message) => Debug.Log(message);
 }
 

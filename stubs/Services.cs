@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float time => (float)now;
         public static float realtimeSinceStartup => (float)realNow;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
     }
@@ -32,22 +31,20 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => down.Contains(button);
         public static bool GetMouseButtonUp(int button) => up.Contains(button);
         public static bool GetKey(KeyCode key) => held.Contains(1000 + (int)key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(1000 + (int)key);
         internal static void EndFrame() { down.Clear(); up.Clear(); }
         internal static void Clear() { held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
     }
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 
     public static class Application
     {
         static string path;
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get; internal set; } = -1;
         public static void LoadLevel(string name) => EngineHost.QueueLoad(name);
         public static void LoadLevel(int index) => EngineHost.QueueLoad(index);
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -60,36 +57,27 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        // One line a key: type (i, f or s), key and value, tab-separated and escaped.
-        static Dictionary<string, object> prefs;
-        static Dictionary<string, object> P { get { if (prefs == null) Load(); return prefs; } }
+        // One line a key: type (i), key and value, tab-separated and escaped.
+        static Dictionary<string, int> prefs;
+        static Dictionary<string, int> P { get { if (prefs == null) Load(); return prefs; } }
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
         static readonly CultureInfo inv = CultureInfo.InvariantCulture;
         internal static void Load()
         {
-            prefs = new Dictionary<string, object>();
+            prefs = new Dictionary<string, int>();
             if (File.Exists(FilePath))
                 foreach (var p in Array.ConvertAll(File.ReadAllLines(FilePath), l => Array.ConvertAll(l.Split('\t'), Uri.UnescapeDataString)))
-                    if (p.Length == 3) prefs[p[1]] = p[0] == "i" ? int.Parse(p[2], inv) : p[0] == "f" ? float.Parse(p[2], inv) : (object)p[2];
+                    if (p.Length == 3) prefs[p[1]] = int.Parse(p[2], inv);
         }
         public static void Save()
         {
             var lines = new List<string>();
             foreach (var kv in P)
-                lines.Add((kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(Convert.ToString(kv.Value, inv)));
+                lines.Add("i\t" + Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value.ToString(inv)));
             File.WriteAllLines(FilePath, lines);
         }
-        static void Set(string k, object v) { P[k] = v; Save(); }
-        static T Get<T>(string k, T d) => P.TryGetValue(k, out var v) && v is T t ? t : d;
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static bool HasKey(string key) => P.ContainsKey(key);
-        public static void DeleteKey(string key) { P.Remove(key); Save(); }
-        public static void DeleteAll() { P.Clear(); Save(); }
+        public static void SetInt(string key, int value) { P[key] = value; Save(); }
+        public static int GetInt(string key, int defaultValue = 0) => P.TryGetValue(key, out var v) ? v : defaultValue;
     }
 
     public static class Resources
@@ -136,17 +124,17 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get; set; }
-            public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
+            public void Authenticate(Action<bool> callback) { authenticated = true; callback(true); }
         }
         static LocalUser user = new LocalUser();
         static readonly Dictionary<string, long> best = new Dictionary<string, long>();
         public static ILocalUser localUser => user;
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!best.TryGetValue(board ?? "", out var b) || score > b) best[board ?? ""] = score;
-            callback?.Invoke(true);
+            if (!best.TryGetValue(board, out var b) || score > b) best[board] = score;
+            callback(true);
         }
-        public static long BestScore(string board) => best.TryGetValue(board ?? "", out var b) ? b : 0;
+        public static long BestScore(string board) => best.TryGetValue(board, out var b) ? b : 0;
         internal static void Reset() { best.Clear(); user = new LocalUser(); }
     }
 }

@@ -1,11 +1,10 @@
 // Stand-in for the engine's Transform and RectTransform (not the real engine): a plain hierarchy
 // of local position, rotation and scale with world values worked out through the parents.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     internal Vector3 lp, ls = Vector3.one;
     internal Quaternion lr = Quaternion.identity;
@@ -16,14 +15,10 @@ public class Transform : Component, IEnumerable
     public Vector3 localPosition { get => lp; set => lp = value; }
     public Quaternion localRotation { get => lr; set => lr = value; }
     public Vector3 localScale { get => ls; set => ls = value; }
-    public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
     public Vector3 position { get => parentT == null ? lp : parentT.TransformPoint(lp); set => lp = parentT == null ? value : parentT.InverseTransformPoint(value); }
     public Quaternion rotation { get => parentT == null ? lr : parentT.rotation * lr; set => lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
-    public Vector3 forward => rotation * Vector3.forward;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
 
     public Vector3 TransformPoint(Vector3 p)
     {
@@ -86,13 +81,11 @@ public class Transform : Component, IEnumerable
         if (parentT == null) return;
         var s = parentT.children; s.Remove(this); s.Insert(Mathf.Clamp(index, 0, s.Count), this);
     }
-    public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 }
 
 public class RectTransform : Transform
 {
     public Vector2 sizeDelta = new Vector2(100, 100);
     internal RectTransform() { }
-    public Vector2 anchoredPosition { get => new Vector2(lp.x, lp.y); set => lp = new Vector3(value.x, value.y, lp.z); }
-    public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+    public Vector2 anchoredPosition { set => lp = new Vector3(value.x, value.y, lp.z); }
 }

@@ -14,7 +14,6 @@ public class Text : Graphic { [SerializeField] string m_Text = ""; public virtua
 public class Selectable : MonoBehaviour
 {
     public bool interactable = true;
-    [SerializeField] Graphic m_TargetGraphic;
-    public Image image { get => (m_TargetGraphic ? m_TargetGraphic : GetComponent<Image>()) as Image; set => m_TargetGraphic = value; }
+    public Image image => GetComponent<Image>();
 }
 public class Button : Selectable { }

@@ -82,7 +82,7 @@ public class MenuJobTests : JobTest {
 		Play("send Home BackButtonTapped", "wait 3");
 		Assert.False(On("Levels") || On("Back"));
 		Assert.True(On("Start"));
-		Assert.Equal("PUSH", Txt("Title"));
+		Assert.Equal("PUZZLE BLOCKS", Txt("Title"));
 		Assert.Equal("PUZZLE BLOCKS", Txt("SubTitle"));
 	}
 
