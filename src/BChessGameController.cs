@@ -662,6 +662,7 @@ public class BChessGameController : MonoBehaviour {
             blockPreview.tutGroup.DOFade(0, 0.3f);
             yield return new WaitForSeconds(0.3f);
         }
+        yield return new WaitForEndOfFrame();
         BLogicController.Instance.screenShotPath = CaptureScreenshot();
         blockPreview.GetComponent<CanvasGroup>().DOFade(0, 0.3f);
         ROAudioData.Instance.PlaySound(ROAudioData.Instance.winSound);
@@ -1367,7 +1368,7 @@ public class BChessGameController : MonoBehaviour {
     }
     /// <summary>
     /// Reads the whole screen into an RGB PNG under persistentDataPath, replacing the previous
-    /// file. ReadPixels reads the current render target.
+    /// file. ReadPixels reads the current render target, whole only at the end of a frame.
     /// </summary>
     public string CaptureScreenshot(){
         Rect region = new Rect (Screen.width * 0f, Screen.height * 0f, Screen.width * 1f, Screen.height * 1.0f);

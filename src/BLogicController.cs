@@ -76,7 +76,9 @@ public class BLogicController : PersistentSingleton<BLogicController> {
 		if(ROAudioData.Instance && ROAudioData.Instance.backgroundMusic){
 			ROAudioData.Instance.backgroundMusic.volume = PlayerPrefs.GetInt("musicOn", 1);
 		}
-		AudioListener.volume = PlayerPrefs.GetInt("effectOn", 1);
+		if(ROAudioData.Instance){
+			ROAudioData.Instance.effectSource.volume = PlayerPrefs.GetInt("effectOn", 1);
+		}
 	}
 
 	public static string GetTranslation(string key){

@@ -103,7 +103,7 @@ public class BUIController : MonoBehaviour {
         gameUILayer.GetComponent<CanvasGroup> ().alpha = 0f;
         gameUILayer.GetComponent<CanvasGroup> ().DOFade (1, 0.3f);
 
-        
+        ROHelper.ROFade(gameUILayer.GetComponent<SpriteRendererGroup>(), 1, 0.3f);
         yield return null;
     }
 
@@ -165,12 +165,12 @@ public class BUIController : MonoBehaviour {
         }
 
         if (effectOn == 1) {
-            AudioListener.volume = 1;
+            ROAudioData.Instance.effectSource.volume = 1;
             Color c = soundButton.GetComponent<Image> ().color;
             c.a = 1f;
             soundButton.GetComponent<Image> ().color = c;
         } else {
-            AudioListener.volume = 0;
+            ROAudioData.Instance.effectSource.volume = 0;
             Color c = soundButton.GetComponent<Image> ().color;
             c.a = 0.3f;
             soundButton.GetComponent<Image> ().color = c;

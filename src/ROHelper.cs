@@ -17,7 +17,7 @@ public static class ROHelper {
 
 	public static void PlayClipAtPoint(AudioClip clip, Vector3 pos, float volume){
 		if(clip){
-			AudioSource.PlayClipAtPoint(clip, pos, volume);
+			AudioSource.PlayClipAtPoint(clip, pos, volume * PlayerPrefs.GetInt("effectOn", 1));
 		}
 	}
 

@@ -140,7 +140,11 @@ public class Texture2D : Texture
 {
     public Texture2D(int width, int height) { this.width = width; this.height = height; }
     public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-    public void ReadPixels(Rect source, int destX, int destY) { }
+    // The frame is only whole at its end: the engine reports a read from anywhere else.
+    public void ReadPixels(Rect source, int destX, int destY)
+    {
+        if (!EngineHost.endOfFrame) Debug.LogError("ReadPixels was called to read pixels from system frame buffer, while not inside drawing frame.");
+    }
     public void Apply() { }
     // The stand-in draws nothing: a valid PNG of black RGB pixels.
     public byte[] EncodeToPNG()

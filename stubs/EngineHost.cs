@@ -17,6 +17,7 @@ public static class EngineHost
     static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
     static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
     static bool building;
+    internal static bool endOfFrame;
     static int queued = -1;
 
     public static void RegisterScene(string name, Action build) => scenes.Add((name, build));
@@ -69,7 +70,9 @@ public static class EngineHost
             if (!c.done && !c.eof && c.frame != Time.frameCount && (c.until < 0 || Time.now >= c.until) && (c.wait == null || c.wait.done)) Step(c);
         DG.Tweening.DOTween.ManualTick(Time.deltaTime, dt);
         Each("LateUpdate");
+        endOfFrame = true;
         foreach (var c in coroutines.ToArray()) if (!c.done && c.eof) Step(c);
+        endOfFrame = false;
         coroutines.RemoveAll(c => c.done);
         foreach (var d in destroyQueue.ToArray())
             if (d.at <= Time.now) { destroyQueue.Remove(d); Object.DestroyNow(d.obj, true); }

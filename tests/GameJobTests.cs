@@ -67,9 +67,10 @@ public class GameJobTests : JobTest {
 	[Fact] // job 10
 	public void CoveringEveryTargetWinsAndSavesProgressAndScreenshot() {
 		Level(1);
-		Play("touch -1 3", "wait 1", "touch 4 0", "wait 2");
+		string o = Play("touch -1 3", "wait 1", "touch 4 0", "wait 2");
 		Assert.Equal("3,3 0,0", Blocks());
 		Assert.True(G.currentGameFinished);
+		Assert.DoesNotContain("ReadPixels", o); // the screenshot is read from a whole frame
 		Assert.Equal(2, Pref("lastLevel")); // saved as the success sequence starts
 		byte[] png = File.ReadAllBytes(BLogicController.Instance.screenShotPath);
 		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png[0..4]);
@@ -129,14 +130,18 @@ public class GameJobTests : JobTest {
 		Play("send UI MusicButtonTapped", "send UI SoundButtonTapped");
 		Assert.Equal(0, Pref("musicOn") + Pref("effectOn"));
 		Assert.Equal(0f, ROAudioData.Instance.backgroundMusic.volume);
-		Assert.Equal(0f, AudioListener.volume);
+		Assert.Equal(0f, ROAudioData.Instance.effectSource.volume);
 		Assert.Equal(0.3f, Get<Image>("Music").color.a, 3);
+		Assert.Equal(0f, Get<SpriteRenderer>("Frame").color.a);
 		Play("send UI PauseButtoDismissTapped", "wait 1");
 		Assert.False(On("PauseLayer"));
 		Assert.True(On("GameUI"));
+		Assert.Equal(1f, Get<SpriteRenderer>("Frame").color.a);
 		Play("send UI MusicButtonTapped", "touch -1 3", "wait 1");
 		Assert.Equal(1, Pref("musicOn"));
 		Assert.Equal(1f, ROAudioData.Instance.backgroundMusic.volume);
+		Assert.Equal(1f, AudioListener.volume); // effects stay off, the music is heard
+		Assert.Equal(0f, ROAudioData.Instance.effectSource.volume);
 		Assert.Equal(1, Steps);
 	}
 
