@@ -21,7 +21,7 @@ public class GameJobTests : JobTest {
 	static List<PBTargetEffect> Effects() { return G.hintObjects.ConvertAll(h => h.tarEffect.GetComponent<PBTargetEffect>()); }
 	static string Targets() { return string.Join(" ", G.hintObjects.ConvertAll(h => h.Position.x + "," + h.Position.y + "=" + h.tarEffect.GetComponent<PBTargetEffect>().matchState)); }
 
-	[Fact] // job 8
+	[Fact]
 	public void LevelStartsWithBoardPreviewStyleTitleAndIntro() {
 		Prefs("currentLevel", 2);
 		Play("load chessboard", "wait 0.1");
@@ -44,7 +44,7 @@ public class GameJobTests : JobTest {
 		Assert.False(On("Tutorial"));
 	}
 
-	[Fact] // job 9
+	[Fact]
 	public void PushFromAnEdgeSlidesTheTouchedBlocksAndMovesThePreviewOn() {
 		Level(2);
 		string o = Play("touch 2 3", "wait 1"); // an inner cell: no push
@@ -64,7 +64,7 @@ public class GameJobTests : JobTest {
 		Assert.True(G.canPlaceBoard);
 	}
 
-	[Fact] // job 10
+	[Fact]
 	public void CoveringEveryTargetWinsAndSavesProgressAndScreenshot() {
 		Level(1);
 		string o = Play("touch -1 3", "wait 1", "touch 4 0", "wait 2");
@@ -82,7 +82,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal(2, Social.BestScore(BLogicController.GetGPLeaderboardID_Levels()));
 	}
 
-	[Fact] // job 11
+	[Fact]
 	public void UsingEveryStepWithATargetLeftShowsTheFailedScreen() {
 		Level(1);
 		Play("touch 3 -1", "wait 1", "touch -1 3", "wait 1.5");
@@ -98,7 +98,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal(2, Steps);
 	}
 
-	[Fact] // job 12
+	[Fact]
 	public void StepBackUndoesOnePushAndResetUndoesAll() {
 		Level(4);
 		Play("send UI StepBackButtonTapped", "wait 0.1"); // nothing to undo
@@ -119,7 +119,7 @@ public class GameJobTests : JobTest {
 		Assert.False(On("StepBackIcon"));
 	}
 
-	[Fact] // job 13
+	[Fact]
 	public void PauseBlocksTouchesAndTheSoundTogglesAreSavedAndApplied() {
 		Level(1);
 		Play("send UI PauseButtoTapped", "wait 1");
@@ -145,7 +145,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal(1, Steps);
 	}
 
-	[Fact] // job 15
+	[Fact]
 	public void RetryReplaysTheLevelOrAsksToBuyAtThePaywall() {
 		Level(1);
 		Play("touch -1 3", "wait 1");
@@ -164,7 +164,7 @@ public class GameJobTests : JobTest {
 		Assert.Same(before, G);
 	}
 
-	[Fact] // job 16
+	[Fact]
 	public void NextLevelSignsInFirstAndStopsAtPopupsThePaywallAndTheEnd() {
 		Level(1);
 		Play("send UI DEBUG_PassLevelButtonTapped", "wait 6");
@@ -191,7 +191,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal("menu", Scene);
 	}
 
-	[Fact] // job 17
+	[Fact]
 	public void FirstLevelFromTheLevelPagesTeachesThePushes() {
 		ToLevelPages();
 		Play("send Levels LevelButtonTapped 0", "wait 8");
@@ -209,7 +209,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal(1, Pref("lastLevel"));
 	}
 
-	[Fact] // job 18
+	[Fact]
 	public void StyleLevelsRaiseBoxesAfterAPanTapJumpsAndEndAnimationPlays() {
 		Level(15);
 		PBStyle2 st = G.style2;
@@ -243,7 +243,7 @@ public class GameJobTests : JobTest {
 		return max;
 	}
 
-	[Fact] // job 19
+	[Fact]
 	public void TargetMarkersPulseUntilCovered() {
 		Level(3);
 		Assert.All(Pulses(3.5f), m => Assert.True(m > 1.2f));
@@ -259,7 +259,7 @@ public class GameJobTests : JobTest {
 		Assert.Equal(fx[0].notMatchedColor, fx[0].bottomImage.color);
 	}
 
-	[Fact] // job 20
+	[Fact]
 	public void DebugButtonsPassTheLevelAndSetQuality() {
 		Play("load chessboard", "wait 11", "send UI DEBUG_PassLevelButtonTapped", "wait 6");
 		Assert.Equal("0,0 2,0 1,2", Blocks()); // nothing pushed
@@ -273,7 +273,7 @@ public class GameJobTests : JobTest {
 		}
 	}
 
-	[Fact] // job 21
+	[Fact]
 	public void InGamePurchaseAndWatchVideoPopups() {
 		Level(1);
 		Play("send UI createWatchVideoPopout", "wait 0.1"); // no video and the game goes on: nothing

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The jobs of JOBS.md played as a player plays them: the example's scenes and command player on the
+// The game's jobs played as a player plays them: the example's scenes and command player on the
 // stand-in's loop. Every Play fails the test when the game's code logged an exception.
 public abstract class JobTest : IDisposable {
 	readonly Player player = new Player();
@@ -45,7 +45,7 @@ public abstract class JobTest : IDisposable {
 }
 
 public class MenuJobTests : JobTest {
-	[Fact] // job 1
+	[Fact]
 	public void HomeScreenFadesInPlaysMusicShowsUpgradeStateAndSignsIn() {
 		Play("load menu", "wait 0.1");
 		Assert.True(On("BlackOverLayer"));
@@ -65,7 +65,7 @@ public class MenuJobTests : JobTest {
 		Assert.False(Get<Button>("Upgrade").enabled);
 	}
 
-	[Fact] // job 2
+	[Fact]
 	public void StartOpensTheCurrentLevelsPageAndBackReturnsHome() {
 		Prefs("currentLevel", 10);
 		Prefs("lastLevel", 12);
@@ -86,7 +86,7 @@ public class MenuJobTests : JobTest {
 		Assert.Equal("PUZZLE BLOCKS", Txt("SubTitle"));
 	}
 
-	[Fact] // job 3
+	[Fact]
 	public void LevelButtonsPlayUnlockedLevelsAndPaidOnesAskToBuy() {
 		Prefs("lastLevel", 17);
 		ToLevelPages();
@@ -103,7 +103,7 @@ public class MenuJobTests : JobTest {
 		Assert.True(BLogicController.Instance.loadLevelFromLevelIndex);
 	}
 
-	[Fact] // job 4
+	[Fact]
 	public void InfoPanelOpensAndCloses() {
 		Play("load menu", "wait 0.5", "send Home InfoButtonTapped", "wait 0.5");
 		Assert.True(On("Info"));
@@ -116,7 +116,7 @@ public class MenuJobTests : JobTest {
 		Assert.True(On("UpgradeText"));
 	}
 
-	[Fact] // job 5
+	[Fact]
 	public void UpgradeStaysLockedUntilThePurchaseIsPaid() {
 		Play("load menu", "wait 0.5", "send Home upgradeButtonTapped", "wait 0.1");
 		Assert.Equal("UNLOCK ALL LEVELS", Popup().titleText.text);
@@ -136,7 +136,7 @@ public class MenuJobTests : JobTest {
 		Assert.False(Get<Button>("Upgrade").enabled);
 	}
 
-	[Fact] // job 6
+	[Fact]
 	public void SocialLinksPrintTheirAddressesAndLeaderboardSignsIn() {
 		Play("load menu", "wait 0.5");
 		Assert.False(Social.localUser.authenticated);
@@ -147,7 +147,7 @@ public class MenuJobTests : JobTest {
 		Assert.True(Social.localUser.authenticated);
 	}
 
-	[Fact] // jobs 7 and 14
+	[Fact]
 	public void MenuButtonReturnsToTheLevelPagesAndHomeButtonToTheHomeScreen() {
 		Prefs("currentLevel", 2);
 		Prefs("lastLevel", 3);
@@ -165,7 +165,7 @@ public class MenuJobTests : JobTest {
 }
 
 public class StoryAndStandAloneJobTests : JobTest {
-	[Fact] // job 22
+	[Fact]
 	public void StoryShowsDialogSlowsTimeWhilePressedCyclesDotsAndEnds() {
 		Play("load story", "wait 1.25");
 		Assert.Equal("..", Txt("Loading"));
@@ -195,7 +195,7 @@ public class StoryAndStandAloneJobTests : JobTest {
 		Assert.Equal(1f, Time.timeScale);
 	}
 
-	[Fact] // job 23
+	[Fact]
 	public void PendulumSwingsBetweenPlusAndMinusNinety() {
 		Play("load ship", "wait 0.02");
 		Transform pivot = Player.Find("Pivot").transform;
@@ -208,7 +208,7 @@ public class StoryAndStandAloneJobTests : JobTest {
 		Assert.InRange(pivot.eulerAngles.z, 89.5f, 90.5f);
 	}
 
-	[Fact] // job 24
+	[Fact]
 	public void ShipFliesTurnsWithArrowKeysAndWrapsAround() {
 		Play("load ship", "wait 1");
 		Transform ship = Player.Find("Ship").transform;
