@@ -87,7 +87,7 @@ public class BChessGameController : MonoBehaviour {
 
         // Styles are numbered from 1, so style N uses stylePresets[N-1]; a style of 0 or one above
         // the preset count would throw here.
-        GameObject s = Instantiate(stylePresets[BLogicController.Instance.GetCurrentStyle()-1]) as GameObject;
+        GameObject s = Instantiate(stylePresets[BLogicController.Instance.GetCurrentStyle()-1]);
         s.SetActive(true);
         style2 = s.GetComponent<PBStyle2>();
         if(s.GetComponentInChildren<Kirnu.OceanWaver>() ){
@@ -194,7 +194,7 @@ public class BChessGameController : MonoBehaviour {
             t.transform.localScale = new Vector3(os.x, 0 ,os.z);
             t.transform.DOScale(new Vector3(os.x, os.y, os.z), 1);
 
-            Transform eff = Instantiate(hintPositionObjectEffectPrefab, t.Position, Quaternion.identity) as Transform;
+            Transform eff = Instantiate(hintPositionObjectEffectPrefab, t.Position, Quaternion.identity);
             eff.parent = t.transform;
             t.tarEffect = eff;
             RefreshTargetEffect(eff, false);
@@ -211,7 +211,7 @@ public class BChessGameController : MonoBehaviour {
                 }
             }
 
-            Transform q = Instantiate(hintObjectTopDotPrefab) as Transform;
+            Transform q = Instantiate(hintObjectTopDotPrefab);
             q.parent = t.transform;
             q.localPosition = new Vector3(0, 9.3f, 0);
             q.localScale = new Vector3(2, 2, 2);
@@ -302,7 +302,7 @@ public class BChessGameController : MonoBehaviour {
     void SetupLevelX() {
         BSimpleLevelInfo info = new BSimpleLevelInfo();
         info.GetOneLevel();
-        Transform chessboardTransform = Instantiate(chessboardWidthTemplates[info.chessboardWH - 1]) as Transform;
+        Transform chessboardTransform = Instantiate(chessboardWidthTemplates[info.chessboardWH - 1]);
         chessboardTransform.position = Vector3.zero;
         chessBoardBase = chessboardTransform.GetComponent<BChessboardBase>();
         chessBoardBase.transform.parent = chessBoardBaseParent;
@@ -322,7 +322,7 @@ public class BChessGameController : MonoBehaviour {
                     // Block prefabs are scaled for a board originalScaleMatchingWH cells wide. For
                     // example, a prefab made for width 6 placed on a 4-wide board is scaled by 6/4
                     // = 1.5.
-                    float miok = (float)((float)t.originalScaleMatchingWH / (float)info.chessboardWH);
+                    float miok = (float)t.originalScaleMatchingWH / info.chessboardWH;
                     place.localScale = new Vector3(t.originalScale.x * miok, t.originalScale.y * miok, t.originalScale.z * miok);
                     BBlockObject btem = place.GetComponent<BBlockObject>();
                     btem.Position = new Vector3(item.location.x, item.location.y);
@@ -354,7 +354,7 @@ public class BChessGameController : MonoBehaviour {
 			// The clamp replaces the value read on the previous line; levels beyond
 			// chessboardLevels.Length - 1 all get the last board.
 			getIndex = Mathf.Min (BLogicController.Instance.CurrentLevel (), chessboardLevels.Length - 1);
-			Transform chessboardTransform = Instantiate (chessboardLevels [getIndex]) as Transform;
+			Transform chessboardTransform = Instantiate (chessboardLevels [getIndex]);
 			chessboardTransform.parent = groundTop;
 			chessboardTransform.localPosition = new Vector3 (0, 0, 0);
             chessboardTransform.localScale = new Vector3(1,1,1);
@@ -391,7 +391,7 @@ public class BChessGameController : MonoBehaviour {
     /// currentGrabbingBoxIndex to be inside grabBoxWidthSequence.
     /// </summary>
     public void CreateNewPlacerBlock() {
-        currentGrabbingBox = Instantiate(placerBlockPrefab, Vector3.zero, Quaternion.identity) as Transform;
+        currentGrabbingBox = Instantiate(placerBlockPrefab, Vector3.zero, Quaternion.identity);
         currentGrabbingBox.parent = transform;
         currentGrabbingBox.position = new Vector3(100, 100, 100);
         currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().grabBoxesMeshEnable = false;
@@ -798,7 +798,7 @@ public class BChessGameController : MonoBehaviour {
         yield return new WaitForSeconds(delay);
         Vector3 pos = chessBoardBase.GetWorld2DPositionForCellPosition(x, y);
         pos.y = 0.5f;
-        Transform blinkWhite = Instantiate(hitBlinkPrefab) as Transform;
+        Transform blinkWhite = Instantiate(hitBlinkPrefab);
         blinkWhite.parent = chessBoardBase.transform;
 
         blinkWhite.position = pos;
@@ -816,7 +816,7 @@ public class BChessGameController : MonoBehaviour {
     public IEnumerator HitBlinkAtWorldPos(Vector3 pos, float delay, bool isHorizontal) {
         yield return new WaitForSeconds(delay);
         pos.y = 0.5f;
-        Transform blinkWhite = Instantiate(wallHitBlinkPrefab) as Transform;
+        Transform blinkWhite = Instantiate(wallHitBlinkPrefab);
         blinkWhite.parent = chessBoardBase.transform;
         blinkWhite.position = pos;
         Renderer ren = blinkWhite.GetComponent<Renderer>();
@@ -1074,7 +1074,7 @@ public class BChessGameController : MonoBehaviour {
                     // Direction 0 and ToTop run along x, so the pusher's cell index is its x; the
                     // other directions use y.
                     int p = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? (int)mousePos.x : (int)mousePos.y;
-                    int max = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? (int)levelInfo.boardSizeX : (int)levelInfo.boardSizeY;
+                    int max = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? levelInfo.boardSizeX : levelInfo.boardSizeY;
                     // Centres the pusher on the touched cell and clamps it inside the board. For
                     // example, width 3 on a 6-cell side touched at 5 gives min(5-1, 6-3) = 3.
                     p = Mathf.Max(0, Mathf.Min(p - (currentBoxWidth - 1) / 2, max - currentBoxWidth));
@@ -1098,7 +1098,7 @@ public class BChessGameController : MonoBehaviour {
                     currentGrabbingBox.localPosition = worldChessPos;
                     // The sizes 3 to 6 use fixed spacing; any other size falls back to 12 divided
                     // by the board width.
-                    float multipler = 12f / (float)levelInfo.boardSizeX;
+                    float multipler = 12f / levelInfo.boardSizeX;
                     if(Instance.levelInfo.boardSizeX == 4){
                         multipler = 3.74f;
                     }else if(Instance.levelInfo.boardSizeX == 5){
@@ -1423,7 +1423,7 @@ public class BChessGameController : MonoBehaviour {
                 MeshRenderer m= ms[j];
                 if(m.material.name.Contains("Bottom") ){
                     Bounds mesh0 = m.bounds;
-                    Transform place = Instantiate(startUpPole) as Transform;
+                    Transform place = Instantiate(startUpPole);
                     place.position = m.transform.position;
                     blo.linkedStartPoles.Add(place);
                     Vector3 s = place.localScale;

@@ -41,7 +41,7 @@ public class BChessboardGrabPlacer : MonoBehaviour {
     public void SetupGrabBoxes() {
         float cell = CellSize();
         for (int i = 0; i < width; i++) {
-            Transform box = Instantiate(grabBoxPrefab) as Transform;
+            Transform box = Instantiate(grabBoxPrefab);
             box.gameObject.SetActive(true);
             box.SetParent(grabBoxesParent, false);
             box.localPosition = new Vector3((i - (width - 1) / 2f) * cell, 0, 0);

@@ -34,7 +34,7 @@ public class PBStepPreview : MonoBehaviour {
 		float totalWidth = distanceX * (total - 1);
 		for(int i =  0; i < total; i++){
 			int numOfCubes =  BChessGameController.Instance.grabBoxWidthSequence[i];
-			PBStepSingle ss = GameObject.Instantiate(stepPrefab) as PBStepSingle;
+			PBStepSingle ss = GameObject.Instantiate(stepPrefab);
 			ss.gameObject.SetActive(true);
 			ss.transform.SetParent(transform);
 			ss.transform.localPosition = new Vector3(-totalWidth/2f + i * distanceX, 0f, 0f);

@@ -24,7 +24,7 @@ public class PBStepSingle : MonoBehaviour {
 	public void SetupDots(int num){
 		float middleY = (num-1) * intervalY;
 		for(int i = 0; i < num; i++){
-			var t = GameObject.Instantiate(singleDotPrefab) as Transform;
+			var t = GameObject.Instantiate(singleDotPrefab);
 			t.gameObject.SetActive(true);
 			t.SetParent(transform);
 			t.localPosition = new Vector3(0f, middleY/2f - i * intervalY, 0f);

@@ -34,7 +34,7 @@ public class ROPopoutController : MonoBehaviour {
 
 	static ROPopoutController Create(string title, string content, PopoutWindowAlertType type, Action<ROPopoutController, PopoutWindowAlertActionType> callback, string path){
 		GameObject prefab = Resources.Load<GameObject>(string.IsNullOrEmpty(path) ? defaultAlertPath : path);
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		go.SetActive(true);
 		Canvas canvas = FindObjectOfType<Canvas>();
 		if(canvas){
