@@ -5,7 +5,6 @@ using System.Text;
 
 // The logical board: board[x][y], y upwards; items slide when a pusher comes in from an edge.
 public class BBoard {
-    // ToBottom must stay 0: BChessGameController.Update tests (int)dir == 0.
     public enum BoardDirection { ToBottom, ToTop, ToLeft, ToRight }
 
     public int boardWidth;

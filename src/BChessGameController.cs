@@ -1071,14 +1071,14 @@ public class BChessGameController : MonoBehaviour {
                 }
 
                 if (isInWithinBorder) {
-                    // Direction 0 and ToTop run along x, so the pusher's cell index is its x; the
+                    // ToBottom and ToTop run along x, so the pusher's cell index is its x; the
                     // other directions use y.
-                    int p = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? (int)mousePos.x : (int)mousePos.y;
-                    int max = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? levelInfo.boardSizeX : levelInfo.boardSizeY;
+                    int p = (dir == BBoard.BoardDirection.ToBottom || dir == BBoard.BoardDirection.ToTop) ? (int)mousePos.x : (int)mousePos.y;
+                    int max = (dir == BBoard.BoardDirection.ToBottom || dir == BBoard.BoardDirection.ToTop) ? levelInfo.boardSizeX : levelInfo.boardSizeY;
                     // Centres the pusher on the touched cell and clamps it inside the board. For
                     // example, width 3 on a 6-cell side touched at 5 gives min(5-1, 6-3) = 3.
                     p = Mathf.Max(0, Mathf.Min(p - (currentBoxWidth - 1) / 2, max - currentBoxWidth));
-                    if ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) {
+                    if (dir == BBoard.BoardDirection.ToBottom || dir == BBoard.BoardDirection.ToTop) {
                         mousePos.x = p;
                     } else {
                         mousePos.y = p;
@@ -1110,7 +1110,7 @@ public class BChessGameController : MonoBehaviour {
                         offsetPos = new Vector3(0, 0, 0);
                         multipler = 4.83f;
                     }
-                    if ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) {
+                    if (dir == BBoard.BoardDirection.ToBottom || dir == BBoard.BoardDirection.ToTop) {
                         currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().grabBoxesParent.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
                         currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().grabBoxesParent.transform.localPosition = new Vector3(multipler / 2 * (currentBoxWidth - 1), 0.53f, 0);
                         currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().grabBoxesParent.transform.localPosition += offsetPos;
@@ -1160,7 +1160,7 @@ public class BChessGameController : MonoBehaviour {
                 currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().SetArrowShootersActive(false);
             }
             if (Input.GetMouseButtonUp(0) && isInWithinBorder && canPlaceBoard && currentGrabbingBox) {
-                int pPos = ((int)dir == 0 || dir == BBoard.BoardDirection.ToTop) ? (int)mousePos.x : (int)mousePos.y;
+                int pPos = (dir == BBoard.BoardDirection.ToBottom || dir == BBoard.BoardDirection.ToTop) ? (int)mousePos.x : (int)mousePos.y;
                 StartCoroutine(PushGrabBox(dir, pPos ));
                 if (moveCamWhenTouching317) {
                     StartCoroutine(MoveCamToSideView());

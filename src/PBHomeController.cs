@@ -150,10 +150,10 @@ public class PBHomeController : MonoBehaviour
 		yield return new WaitForSeconds(0.3f);
 		ROAudioData.Instance.PlaySound(ROAudioData.Instance.woosh);
 
-		int page = Mathf.Min(Mathf.CeilToInt((BLogicController.Instance.CurrentLevel() + 1) / 8.0f) - 1, Mathf.CeilToInt(BLogicController.totalLevelNum / 8.0f) - 1);
+		int page = Mathf.Min(Mathf.CeilToInt((BLogicController.Instance.CurrentLevel() + 1) / (float)PBLevelMenu.levelsPerPage) - 1, Mathf.CeilToInt(BLogicController.totalLevelNum / (float)PBLevelMenu.levelsPerPage) - 1);
 		levels.GetComponent<PBLevelMenu>().currentPageIndex = page;
 		levels.GetComponent<PBLevelMenu>().UpdatePage();
-		levels.GetComponent<PBLevelMenu>().ChangeCenterBox(BLogicController.Instance.GetStyleForLevel(page * 8) - 1);
+		levels.GetComponent<PBLevelMenu>().ChangeCenterBox(BLogicController.Instance.GetStyleForLevel(page * PBLevelMenu.levelsPerPage) - 1);
 
 		CanvasGroup vc = levels.GetComponent<PBLevelMenu>().indicator.GetComponent<CanvasGroup>();
 		vc.alpha = 0f;
