@@ -350,10 +350,8 @@ public class BChessGameController : MonoBehaviour {
 				Destroy (GetChessBoardBase ().gameObject);
 			}
 			PBCameraEffectController.Instance.TryStyleForLevel (BLogicController.Instance.CurrentLevel ());
-			int getIndex = BLogicController.Instance.CurrentLevel ();
-			// The clamp replaces the value read on the previous line; levels beyond
-			// chessboardLevels.Length - 1 all get the last board.
-			getIndex = Mathf.Min (BLogicController.Instance.CurrentLevel (), chessboardLevels.Length - 1);
+			// Levels beyond chessboardLevels.Length - 1 all get the last board.
+			int getIndex = Mathf.Min (BLogicController.Instance.CurrentLevel (), chessboardLevels.Length - 1);
 			Transform chessboardTransform = Instantiate (chessboardLevels [getIndex]);
 			chessboardTransform.parent = groundTop;
 			chessboardTransform.localPosition = new Vector3 (0, 0, 0);
@@ -432,8 +430,7 @@ public class BChessGameController : MonoBehaviour {
         r += UnityEngine.Random.Range(-30,30);
 
         Color bbr = UnityEngine.Random.ColorHSV();
-        float rc = 1;
-        rc = 255;
+        float rc = 255;
         rc -= UnityEngine.Random.Range(0,30);
         foreach (MeshRenderer mesh in obj.GetComponentsInChildren<MeshRenderer>()) {
             if (mesh.material.name.Contains("Bottom") ) {
@@ -488,7 +485,6 @@ public class BChessGameController : MonoBehaviour {
                 }
                 // Sets the top so its bounds' min.y equals the board base y plus bottomHeight,
                 // i.e. directly on top of the bottom part.
-                Vector3 oldPos = mesh.transform.position;
                 float height = chessBoardBase.transform.position.y + bottomHeight;
                 mesh.transform.position = new Vector3(mesh.transform.position.x, mesh.transform.position.y - (mesh.bounds.min.y - height), mesh.transform.position.z);
             }
@@ -534,7 +530,6 @@ public class BChessGameController : MonoBehaviour {
         // it is before this move.
         int step = board.GetMoveStepWhenPushItemLengthFromOutside(width, dir, index);
         Debug.Log("step is " + step);
-        Vector3 newpos = currentGrabbingBox.position;
         BBoardCell cellPoint = chessBoardBase.GetCellFor2DPosition(currentGrabbingBox.position);
         Vector3 isoPos = new Vector3(cellPoint.x, cellPoint.y);
         if (dir == BBoard.BoardDirection.ToRight)
@@ -545,7 +540,7 @@ public class BChessGameController : MonoBehaviour {
             isoPos = new Vector3(isoPos.x, isoPos.y + step);
         else if (dir == BBoard.BoardDirection.ToBottom)
             isoPos = new Vector3(isoPos.x, isoPos.y - step);
-        newpos = chessBoardBase.GetWorld2DPositionForCellPosition((int)isoPos.x, (int)isoPos.y);
+        Vector3 newpos = chessBoardBase.GetWorld2DPositionForCellPosition((int)isoPos.x, (int)isoPos.y);
 
         newpos = currentGrabbingBox.transform.parent.InverseTransformPoint(newpos);
         currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().SetToPushing();
@@ -954,7 +949,6 @@ public class BChessGameController : MonoBehaviour {
     /// one of these ends runs, and only once.
     /// </summary>
     public void CheckGameMatch() {
-        bool res = false;
         List<BBlockObject> bs = new List<BBlockObject>(blocks);
         List<Vector3> tars = new List<Vector3> (levelInfo.targetCellVects);
         List<Vector3> tarsx = new List<Vector3> (levelInfo.targetCellVects);
@@ -975,10 +969,7 @@ public class BChessGameController : MonoBehaviour {
             }
         }
         print("tar count is "+ tarsx.Count);
-        if(tarsx.Count == 0){
-            res = true;
-        }
-        if (res) {
+        if (tarsx.Count == 0) {
             if (!currentGameFinished) {
                 currentGameFinished = true;
                 StartCoroutine(GameSuccess());
@@ -1003,13 +994,11 @@ public class BChessGameController : MonoBehaviour {
     /// </summary>
     Vector3 GetCurrentMousePositionInWorldChessTouchPlane() {
         if (canPlaceBoard) {
-            Vector3 mousePos;
             Ray ray = gameCamera.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
             Physics.Raycast(ray, out hit, 100f, touchLayerMask);
             if (hit.collider) {
-                mousePos = hit.point;
-                return mousePos;
+                return hit.point;
             }
         }
         return Vector3.zero;
@@ -1093,8 +1082,7 @@ public class BChessGameController : MonoBehaviour {
             if (Input.GetMouseButton(0) && isInWithinBorder && BUIController.Instance.camPan.isPanning == false) {
                 if(camState == 1 || moveCamWhenTouching317 == false){
                     currentGrabbingBox.GetComponent<BChessboardGrabPlacer>().SetArrowShootersActive(true);
-                    Vector3 offsetPos = Vector3.zero;
-                    offsetPos = new Vector3(0, -0.6f, 0);
+                    Vector3 offsetPos = new Vector3(0, -0.6f, 0);
                     currentGrabbingBox.localPosition = worldChessPos;
                     // The sizes 3 to 6 use fixed spacing; any other size falls back to 12 divided
                     // by the board width.
@@ -1390,10 +1378,7 @@ public class BChessGameController : MonoBehaviour {
     /// set here.
     /// </summary>
     public IEnumerator IEGameStartLiftBlocksAnimation(){
-        List<BBlockObject> bs = new List<BBlockObject>(blocks);
-        List<Vector3> tars = new List<Vector3> (levelInfo.targetCellVects);
         List<Vector3> tarsx = new List<Vector3> (levelInfo.targetCellVects);
-        List<Vector3> matched = new List<Vector3> ();
         foreach (Vector3 t in tarsx) {
             BHintPositionObject obj = FindHintObjectAtCellPos ((int)t.x, (int)t.y);
             PBTargetEffect target = obj.GetComponentInChildren<PBTargetEffect>();
@@ -1411,7 +1396,6 @@ public class BChessGameController : MonoBehaviour {
             target.matchState = 0;
             RefreshTargetEffect (target.transform, false);
         }
-        List<Vector3> ps = new List<Vector3>();
         for (int i = 0; i < blocks.Count; i++) {
             BBlockObject blo = blocks[i];
             Transform go = blo.transform;

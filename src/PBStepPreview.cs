@@ -155,8 +155,6 @@ public class PBStepPreview : MonoBehaviour {
 		transform.parent.GetComponent<CanvasGroup>().alpha = 0;
 		Vector3 pp = transform.parent.parent.InverseTransformPoint(transform.position);
 		transform.parent.localPosition = transform.parent.localPosition - pp;
-		Vector3 ps = transform.parent.localPosition;
-		transform.parent.localPosition = ps;
 		transform.parent.GetComponent<CanvasGroup>().DOFade(1, 0.4f);
 		
 		yield return new WaitForSeconds(1.5f);
