@@ -148,13 +148,13 @@ public class BChessGameController : MonoBehaviour {
     /// </summary>
     public void UpdateBottomHeight(){
         if(BLogicController.Instance.CurrentLevel() > 9){
-            int ra = BLogicController.Instance.CurrentLevel();
+            int level = BLogicController.Instance.CurrentLevel();
             // Reseeds Unity's global random with the level number so the same level always gets
             // the same bottom height, then restores the previous seed so later random calls
             // elsewhere are not made repeatable too. Only levels above 9 get a random height in
             // 0.6 to 1; lower levels keep the field default of 1.5.
             int seed_o = UnityEngine.Random.seed;
-            UnityEngine.Random.seed = ra;
+            UnityEngine.Random.seed = level;
             bottomHeight = UnityEngine.Random.Range(0.6f,1f);
             UnityEngine.Random.seed = seed_o;
         }
@@ -170,7 +170,7 @@ public class BChessGameController : MonoBehaviour {
     void SetupMatchingBoard() {
         List<BHintPositionObject> tars = new List<BHintPositionObject>(matchingBlocksParent.GetComponentsInChildren<BHintPositionObject>());
         levelInfo.targetCellVects = new List<Vector3>();
-        List<Transform> sss = new List<Transform>();
+        List<Transform> poleCandidates = new List<Transform>();
         hintPosDots = new List<Transform>();
         for (int i = 0; i < tars.Count; i++) {
             BHintPositionObject t = tars[i];
@@ -205,29 +205,29 @@ public class BChessGameController : MonoBehaviour {
             // the frame, so removing them inside this loop does not shift childCount or the child
             // indices.
             for (int j = 0; j < t.transform.childCount; j++) { 
-                Transform iii = t.transform.GetChild(j);
-                if(iii.name.Contains("New")){
-                    GameObject.Destroy(iii.gameObject);
+                Transform child = t.transform.GetChild(j);
+                if(child.name.Contains("New")){
+                    GameObject.Destroy(child.gameObject);
                 }
             }
 
-            Transform q = Instantiate(hintObjectTopDotPrefab);
-            q.parent = t.transform;
-            q.localPosition = new Vector3(0, 9.3f, 0);
-            q.localScale = new Vector3(2, 2, 2);
-            hintPosDots.Add(q);
-            t.hintStar = q;
-            eff.GetComponent<PBTargetEffect>().tarTopImage = q.GetComponent<SpriteRenderer>();
+            Transform topDot = Instantiate(hintObjectTopDotPrefab);
+            topDot.parent = t.transform;
+            topDot.localPosition = new Vector3(0, 9.3f, 0);
+            topDot.localScale = new Vector3(2, 2, 2);
+            hintPosDots.Add(topDot);
+            t.hintStar = topDot;
+            eff.GetComponent<PBTargetEffect>().tarTopImage = topDot.GetComponent<SpriteRenderer>();
             hintPosDotRelatedCells.Add(new BBoardCell(tarCell.x, tarCell.y));
         }
-        // sss is never filled above, so this pairing pass and the Destroy loop after it currently
-        // find nothing.
+        // poleCandidates is never filled above, so this pairing pass and the Destroy loop after it
+        // currently find nothing.
         List<Transform> newPoles = new List<Transform>();
-        for (int i = 0; i < sss.Count; i++) {
-            Transform s = sss[i];
+        for (int i = 0; i < poleCandidates.Count; i++) {
+            Transform s = poleCandidates[i];
             if (!newPoles.Contains(s)) {
-                for (int j = 0; j < sss.Count; j++) {
-                    Transform s2 = sss[j];
+                for (int j = 0; j < poleCandidates.Count; j++) {
+                    Transform s2 = poleCandidates[j];
                     if (s != s2 && Vector3.Distance(s.position, s2.position) < 0.4f && !newPoles.Contains(s2)) {
                         newPoles.Add(s);
                         newPoles.Add(s2);
@@ -282,10 +282,10 @@ public class BChessGameController : MonoBehaviour {
         // Iterates a copy, so changes to blocks made during the scan do not break the enumeration.
         List<BBlockObject> s = new List<BBlockObject>(blocks);
         foreach(BBlockObject bb in s){
-            MeshRenderer[] renderes = bb.GetComponentsInChildren<MeshRenderer>();
-            foreach(MeshRenderer m in renderes){
-                Bounds fix = new Bounds(m.bounds.center, new Vector3(m.bounds.size.x, 100, m.bounds.size.z));
-                if(m.material.name.Contains("blocktop")&&fix.Contains(pos)){
+            MeshRenderer[] renderers = bb.GetComponentsInChildren<MeshRenderer>();
+            foreach(MeshRenderer m in renderers){
+                Bounds column = new Bounds(m.bounds.center, new Vector3(m.bounds.size.x, 100, m.bounds.size.z));
+                if(m.material.name.Contains("blocktop")&&column.Contains(pos)){
                     return m;
                 }
             }
@@ -322,10 +322,10 @@ public class BChessGameController : MonoBehaviour {
                     // Block prefabs are scaled for a board originalScaleMatchingWH cells wide. For
                     // example, a prefab made for width 6 placed on a 4-wide board is scaled by 6/4
                     // = 1.5.
-                    float miok = (float)t.originalScaleMatchingWH / info.chessboardWH;
-                    place.localScale = new Vector3(t.originalScale.x * miok, t.originalScale.y * miok, t.originalScale.z * miok);
-                    BBlockObject btem = place.GetComponent<BBlockObject>();
-                    btem.Position = new Vector3(item.location.x, item.location.y);
+                    float scaleFactor = (float)t.originalScaleMatchingWH / info.chessboardWH;
+                    place.localScale = new Vector3(t.originalScale.x * scaleFactor, t.originalScale.y * scaleFactor, t.originalScale.z * scaleFactor);
+                    BBlockObject blockObject = place.GetComponent<BBlockObject>();
+                    blockObject.Position = new Vector3(item.location.x, item.location.y);
                     Vector3 worldPos = chessBoardBase.GetWorld2DPositionForCellPosition(item.location.x, item.location.y);
                     place.position = worldPos;
                     List<Vector2> extra = new List<Vector2>();
@@ -333,7 +333,7 @@ public class BChessGameController : MonoBehaviour {
                         BBoardCell one = item.shape[j];
                         extra.Add(new Vector2(one.x, one.y));
                     }
-                    btem.blockCellShapes = extra;
+                    blockObject.blockCellShapes = extra;
                 }
             }
         }
@@ -444,11 +444,11 @@ public class BChessGameController : MonoBehaviour {
                 s.y = s.y / curH;
                 mesh.transform.localScale = s;
 
-                Bounds lo0 = ROHelper.InverseTransformBounds(mesh.transform.parent, worldChessboardGround);
+                Bounds loGround = ROHelper.InverseTransformBounds(mesh.transform.parent, worldChessboardGround);
                 Bounds loMe = ROHelper.InverseTransformBounds(mesh.transform.parent, mesh.bounds);
                 // Distance from the ground's top to this mesh's bottom in the parent's space;
                 // adding it puts the mesh resting on the ground.
-                float loDis = lo0.max.y - loMe.min.y;
+                float loDis = loGround.max.y - loMe.min.y;
                 print("lo and loMe dis is "+ loDis);
                 Vector3 oldPos = mesh.transform.localPosition;
                 oldPos.y = oldPos.y + loDis;
@@ -496,26 +496,26 @@ public class BChessGameController : MonoBehaviour {
     /// ItemPositionMoveTo relies on to find the block again.
     /// </summary>
     public void CreateAndPlaceLinkBlock(int x, int y, BBlockObject block) {
-        List<BBoardCell> tra = new List<BBoardCell>();
+        List<BBoardCell> cells = new List<BBoardCell>();
         if(block.blockCellShapes.Count > 0){
             for (int i = 0; i < block.blockCellShapes.Count; i++) {
                 Vector2 s = block.blockCellShapes[i];
-                tra.Add(new BBoardCell((int)s.x, (int)s.y));
+                cells.Add(new BBoardCell((int)s.x, (int)s.y));
             }
         }else{
             for(int i=0;i<block.size.x;i++){
                 for(int j=0;j<block.size.y;j++){
-                    tra.Add(new BBoardCell(i, j));
+                    cells.Add(new BBoardCell(i, j));
                 }
             }
         }
-        BBoardItem tem = new BBoardItem(tra.ToArray());
-        board.board[x][y].item = tem;
-        tem.location = new BBoardCell(x, y);
-        board.items.Add(tem);
+        BBoardItem item = new BBoardItem(cells.ToArray());
+        board.board[x][y].item = item;
+        item.location = new BBoardCell(x, y);
+        board.items.Add(item);
         board.UpdateBoardCells();
         blocks.Add(block);
-        tem.itemID = blocks.Count - 1;
+        item.itemID = blocks.Count - 1;
     }
     /// <summary>
     /// Pushes the current pusher in from the board edge: it animates the slide, applies the move to
@@ -557,13 +557,13 @@ public class BChessGameController : MonoBehaviour {
         // Tutorial stage 7 accepts only a push ToLeft, or ToTop after a wrong step. Any other push
         // is discarded before the board changes, and the player keeps the step.
         if (isInTut && tutLayer.tutState == 7) {
-            bool isRigjt = false;
+            bool isRight = false;
             if (tutLayer.isInWrongStep == false && dir == BBoard.BoardDirection.ToLeft) {
-                isRigjt = true;
+                isRight = true;
             } else if(tutLayer.isInWrongStep == true && dir == BBoard.BoardDirection.ToTop){
-                isRigjt = true;
+                isRight = true;
             }
-            if (!isRigjt) {
+            if (!isRight) {
                 DOTween.To(() => { return pusher.GetComponent<BChessboardGrabPlacer>().grabBoxesColor; }, x => pusher.GetComponent<BChessboardGrabPlacer>().grabBoxesColor = x, new Color(1, 0.4f, 0.4f, 1), 0.1f).OnComplete(() => {
                     DOTween.To(() => { return pusher.GetComponent<BChessboardGrabPlacer>().grabBoxesColor; }, x => pusher.GetComponent<BChessboardGrabPlacer>().grabBoxesColor = x, new Color(1, 0.4f, 0.4f, 0), 0.2f);
                 });
@@ -1211,7 +1211,7 @@ public class BChessGameController : MonoBehaviour {
             if(BLogicController.Instance.CurrentLevel() + 1 > BLogicController.totalLevelNum){
                 string itemTitle = BLogicController.GetTranslation("CONGRATS");
                 string itemContent = BLogicController.GetTranslation("FINSH_LEVELS");
-                ROPopoutController.CreatePopoutAlert(itemTitle, itemContent, ROPopoutController.PopoutWindowAlertType.ConfrimMessage, (ROPopoutController a, ROPopoutController.PopoutWindowAlertActionType b) => {
+                ROPopoutController.CreatePopoutAlert(itemTitle, itemContent, ROPopoutController.PopoutWindowAlertType.ConfrimMessage, (ROPopoutController source, ROPopoutController.PopoutWindowAlertActionType actionType) => {
                     Application.LoadLevel("menu");
                 }, string.Empty);
             }else{
@@ -1298,25 +1298,25 @@ public class BChessGameController : MonoBehaviour {
         nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
         if(BLogicController.Instance.GetCurrentStyle() == 2){
             yield return new WaitForSeconds(2);
-            PBStyle3 p4 = Instance.style2.transform.GetComponent<PBStyle3>();
-            px = p4.nextButton.rotation.eulerAngles;
-            p4.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
-            p4.nextButton.localPosition = new Vector3(0,p4.nextButton.localPosition.y, 0);
+            PBStyle3 style = Instance.style2.transform.GetComponent<PBStyle3>();
+            px = style.nextButton.rotation.eulerAngles;
+            style.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
+            style.nextButton.localPosition = new Vector3(0,style.nextButton.localPosition.y, 0);
         }else if(BLogicController.Instance.GetCurrentStyle() == 3){
-            PBStyle2 p3 = Instance.style2.transform.GetComponent<PBStyle2>();
-            px = p3.nextButton.rotation.eulerAngles;
-            p3.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
-            p3.nextButton.localPosition = new Vector3(0,p3.nextButton.localPosition.y, 0);
+            PBStyle2 style = Instance.style2.transform.GetComponent<PBStyle2>();
+            px = style.nextButton.rotation.eulerAngles;
+            style.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
+            style.nextButton.localPosition = new Vector3(0,style.nextButton.localPosition.y, 0);
         }else if(BLogicController.Instance.GetCurrentStyle() == 4){
-            PBStyle3 p4 = Instance.style2.transform.GetComponent<PBStyle3>();
-            px = p4.nextButton.rotation.eulerAngles;
-            p4.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
-            p4.nextButton.localPosition = new Vector3(0,p4.nextButton.localPosition.y, 0);
+            PBStyle3 style = Instance.style2.transform.GetComponent<PBStyle3>();
+            px = style.nextButton.rotation.eulerAngles;
+            style.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
+            style.nextButton.localPosition = new Vector3(0,style.nextButton.localPosition.y, 0);
         }else if(BLogicController.Instance.GetCurrentStyle() == 5){
-            PBStyle3 p5 = Instance.style2.transform.GetComponent<PBStyle3>();
-            px = p5.nextButton.rotation.eulerAngles;
-            p5.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
-            p5.nextButton.localPosition = new Vector3(0,p5.nextButton.localPosition.y, 0);
+            PBStyle3 style = Instance.style2.transform.GetComponent<PBStyle3>();
+            px = style.nextButton.rotation.eulerAngles;
+            style.nextButton.rotation = Quaternion.Euler(new Vector3(px.x, parentrotx.y + 45 , px.z));
+            style.nextButton.localPosition = new Vector3(0,style.nextButton.localPosition.y, 0);
         }
     }
     /// <summary>
@@ -1406,7 +1406,7 @@ public class BChessGameController : MonoBehaviour {
             for (int j = 0; j < ms.Length; j++) {
                 MeshRenderer m= ms[j];
                 if(m.material.name.Contains("Bottom") ){
-                    Bounds mesh0 = m.bounds;
+                    Bounds bottomBounds = m.bounds;
                     Transform place = Instantiate(startUpPole);
                     place.position = m.transform.position;
                     blo.linkedStartPoles.Add(place);
@@ -1414,7 +1414,7 @@ public class BChessGameController : MonoBehaviour {
                     float curH = place.GetComponentInChildren<MeshRenderer>().bounds.extents.y * 2;
                     // The pole is scaled to roughly 1.2 times the lift distance, so it reaches
                     // from the ground to the raised block.
-                    place.localScale = new Vector3(mesh0.extents.x* 2,blo.startUpDistance/curH * place.localScale.y*1.2f -0.1f, mesh0.extents.z * 2);
+                    place.localScale = new Vector3(bottomBounds.extents.x* 2,blo.startUpDistance/curH * place.localScale.y*1.2f -0.1f, bottomBounds.extents.z * 2);
                 }
             }
             oldPos.y += blo.startUpDistance;

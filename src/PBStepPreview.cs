@@ -34,13 +34,13 @@ public class PBStepPreview : MonoBehaviour {
 		float totalWidth = distanceX * (total - 1);
 		for(int i =  0; i < total; i++){
 			int numOfCubes =  BChessGameController.Instance.grabBoxWidthSequence[i];
-			PBStepSingle ss = GameObject.Instantiate(stepPrefab);
-			ss.gameObject.SetActive(true);
-			ss.transform.SetParent(transform);
-			ss.transform.localPosition = new Vector3(-totalWidth/2f + i * distanceX, 0f, 0f);
-			ss.transform.localScale = Vector3.one;
-			ss.SetupDots(numOfCubes);
-			steps.Add(ss);
+			PBStepSingle stepColumn = GameObject.Instantiate(stepPrefab);
+			stepColumn.gameObject.SetActive(true);
+			stepColumn.transform.SetParent(transform);
+			stepColumn.transform.localPosition = new Vector3(-totalWidth/2f + i * distanceX, 0f, 0f);
+			stepColumn.transform.localScale = Vector3.one;
+			stepColumn.SetupDots(numOfCubes);
+			steps.Add(stepColumn);
 		}
 
 		// The side lines sit 20 units outside the first and last column, so they move apart as the

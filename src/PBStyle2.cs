@@ -43,21 +43,21 @@ public class PBStyle2 : MonoBehaviour {
 	public virtual void CameraChanged(){
 		
 		//reset the targets
-		int numberOfboxExtraDaisan = Random.Range(0, 3);
+		int numberOfBoxesToRaise = Random.Range(0, 3);
 		
 		// Reads the box list from the controller's style2 instance rather than from this object.
-		List<PBTapObject> lis = new List<PBTapObject>(BChessGameController.Instance.style2.style2Boxes);
-		lis = ROHelper.Shuffle(lis);
+		List<PBTapObject> boxes = new List<PBTapObject>(BChessGameController.Instance.style2.style2Boxes);
+		boxes = ROHelper.Shuffle(boxes);
 		// Boxes already up are removed after shuffling, so GoUp is never called twice on the same
 		// box here.
-		lis.RemoveAll(x => x.isUp);
+		boxes.RemoveAll(x => x.isUp);
 		
 		// Raises 0 to 2 random boxes, since Random.Range with integers excludes the upper bound;
 		// fewer are raised when fewer remain down.
-		if(numberOfboxExtraDaisan > 0){
-			for(int i =0; i < numberOfboxExtraDaisan; i++){
-				if(lis.Count > i){
-					lis[i].GoUp();
+		if(numberOfBoxesToRaise > 0){
+			for(int i =0; i < numberOfBoxesToRaise; i++){
+				if(boxes.Count > i){
+					boxes[i].GoUp();
 				}
 			}
 		}
@@ -74,10 +74,10 @@ public class PBStyle2 : MonoBehaviour {
 		//turn the restart button to face the camera
 		Vector3 camDir = BUIController.Instance.camPan.transform.rotation.eulerAngles;
 		//end button always face the camera
-		Vector3 originalTransform = nextButton.rotation.eulerAngles;
+		Vector3 originalAngles = nextButton.rotation.eulerAngles;
 		// Adding 45 degrees to the camera's yaw turns the button toward the camera; pitch and roll
 		// are kept.
-		nextButton.rotation = Quaternion.Euler(new Vector3(originalTransform.x, camDir.y+45f, originalTransform.z));
+		nextButton.rotation = Quaternion.Euler(new Vector3(originalAngles.x, camDir.y+45f, originalAngles.z));
 	}
 
 	public virtual void ShowEndAnimation(){

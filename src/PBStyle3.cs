@@ -34,20 +34,20 @@ public class PBStyle3 : PBStyle2 {
 	public override void CameraChanged(){
 		
 		//reset the targets
-		int numberOfboxExtraDaisan = Random.Range(0, 3);
+		int numberOfBoxesToRaise = Random.Range(0, 3);
 		
 		// Reads the controller's style2 list, not this instance's style2Boxes, so that instance
 		// must have run SetupStyle.
-		List<PBTapObject> lis = new List<PBTapObject>(BChessGameController.Instance.style2.style2Boxes);
-		lis = ROHelper.Shuffle(lis);
-		lis.RemoveAll(x => x.isUp);
+		List<PBTapObject> boxes = new List<PBTapObject>(BChessGameController.Instance.style2.style2Boxes);
+		boxes = ROHelper.Shuffle(boxes);
+		boxes.RemoveAll(x => x.isUp);
 		
 		// Between 0 and 2 boxes go up each time; the count check stops an out-of-range index when
 		// few boxes remain down.
-		if(numberOfboxExtraDaisan > 0){
-			for(int i =0; i < numberOfboxExtraDaisan; i++){
-				if(lis.Count > i){
-					lis[i].GoUp();
+		if(numberOfBoxesToRaise > 0){
+			for(int i =0; i < numberOfBoxesToRaise; i++){
+				if(boxes.Count > i){
+					boxes[i].GoUp();
 				}
 			}
 		}
@@ -64,8 +64,8 @@ public class PBStyle3 : PBStyle2 {
 		//turn the restart button to face the camera
 		Vector3 camDir = BUIController.Instance.camPan.transform.rotation.eulerAngles;
 		//end button always face the camera
-		Vector3 originalTransform = nextButton.rotation.eulerAngles;
-		nextButton.rotation = Quaternion.Euler(new Vector3(originalTransform.x, camDir.y+45f, originalTransform.z));
+		Vector3 originalAngles = nextButton.rotation.eulerAngles;
+		nextButton.rotation = Quaternion.Euler(new Vector3(originalAngles.x, camDir.y+45f, originalAngles.z));
 	}
 	
 	/// <summary>
